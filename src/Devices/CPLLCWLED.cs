@@ -109,7 +109,7 @@ namespace SOLNOTEC.Devices
 			//
 			privPolling.onConsole = console;
 			foreach( var controller in Controllers )
-				controller.setConsole( console );
+				controller.SetConsole( console );
 		}
 
 		//
@@ -235,14 +235,14 @@ namespace SOLNOTEC.Devices
 				if( controller == null )
 				{
 					var created = new WLEDController( this, name, address, port );
-					created.setConsole( onConsole );
+					created.SetConsole( onConsole );
 					privControllers.Add( created );
-					// A new controller already holds these values, so applyNetworkInfo is skipped.
+					// A new controller already holds these values, so UpdateAddress is skipped.
 					return;
 				}
 			}
 			//
-			controller.applyNetworkInfo( name, address, port );
+			controller.UpdateAddress( name, address, port );
 		}
 		//
 		//  Fold a controller into another one known by the given name
@@ -263,7 +263,7 @@ namespace SOLNOTEC.Devices
 				privControllers.Remove( controller );
 			}
 			//
-			target.applyNetworkInfo( name, controller.Address, controller.Port );
+			target.UpdateAddress( name, controller.Address, controller.Port );
 			controller.Dispose();
 			//
 			return true;
@@ -293,12 +293,12 @@ namespace SOLNOTEC.Devices
 		//
 		public void Refresh()
 		{
-			// Setting invalidRefresh to -1 makes the next poll's increment land on 0, which forces
+			// Setting pollTick to -1 makes the next poll's increment land on 0, which forces
 			// every controller to refresh.
 			onConsole?.Invoke( "SOLNOTECLight.Refresh" );
 			//
 			foreach( var @do in Controllers )
-				@do.invalidRefresh = -1;
+				@do.pollTick = -1;
 			//
 			privPolling.PollNow();
 		}
@@ -324,7 +324,7 @@ namespace SOLNOTEC.Devices
 					foreach( var @do in Controllers ) {
 						// Offline controllers skip the counter because of short-circuiting. For
 						// online ones, counts 1 to 9 skip the refresh and 10 triggers it.
-						if( !@do.isOnline || ++@do.invalidRefresh%cCheck == 0 ) {
+						if( !@do.isOnline || ++@do.pollTick%cCheck == 0 ) {
 							@do.updateInfo();
 							@do.updateState();
 						}
@@ -350,7 +350,7 @@ namespace SOLNOTEC.Devices
 		{
 			onConsole?.Invoke( $"SOLNOTECLight.addDevices '{controller}'" );
 			//
-			foreach( var @ad in controller.getDevicesInController() )
+			foreach( var @ad in controller.GetNewDevices() )
 				addDevice( @ad );
 		}
 

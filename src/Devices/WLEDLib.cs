@@ -159,6 +159,46 @@ namespace SOLNOTEC.Devices
             foreach (WLEDPreset preset in this.Presets) preset.Address = ipAddress;
             this.pollTick = -1;
         }
+        /// <summary>
+        /// Reads the MAC seed, the mac value, from the mDNS TXT strings joined by '&amp;', e.g.
+        /// "txtvers=1&amp;mac=aabbccddeeff". Empty when there is none.
+        /// </summary>
+        internal static string parseQueryString(string query)
+        {
+            foreach (var pair in (query ?? string.Empty).Split('&'))
+            {
+                var parts = pair.Split(new[] { '=' }, 2);
+                if (parts.Length == 2 && parts[0].Trim().Equals("mac", StringComparison.OrdinalIgnoreCase)) return Uri.UnescapeDataString(parts[1].Trim());
+            }
+            return string.Empty;
+        }
+        internal bool MatchesHostPort(string ipAddress, int jsonPort)
+        {
+            return ipAddress == this.Address && jsonPort == this.Port;
+        }
+        /// <summary>
+        /// True when the seed is this controller's MAC. An empty seed claims nothing.
+        /// </summary>
+        internal bool claimSeed(string macAddress)
+        {
+            var seed = WLEDController.NormalizeMAC(macAddress);
+            return seed != string.Empty && seed == this.MAC;
+        }
+        /// <summary>
+        /// The HTTP refresh of identity, state and presets.
+        /// </summary>
+        internal void updateInfo()
+        {
+            this.Poll();
+        }
+        /// <summary>
+        /// Keeps the live socket: opens it when it can, then pings it so a dead link is closed.
+        /// </summary>
+        internal void updateState()
+        {
+            this.Listen();
+            this.Ping();
+        }
         #endregion
 
         #region Private methods
@@ -244,7 +284,7 @@ namespace SOLNOTEC.Devices
             var macAddress = WLEDController.NormalizeMAC(information?.Value<string>(ap.la(-1209911614)));
             // If the owner's check returns true for a controller with no MAC yet, nothing from
             // this message is applied.
-            if (macAddress != string.Empty && this.MAC == string.Empty && this.Owner.aem(this, macAddress)) return false;
+            if (macAddress != string.Empty && this.MAC == string.Empty && this.Owner.mergeController(this, macAddress)) return false;
             // A different MAC means another device now answers at this address. It is marked
             // offline and its data is ignored.
             if (macAddress != string.Empty && this.MAC != string.Empty && macAddress != this.MAC)
@@ -293,7 +333,7 @@ namespace SOLNOTEC.Devices
                 // The revision is stored only after a successful load, so a failed load is retried
                 // on the next message.
                 if (this.LoadPresets() && presetsRevision is long revision) this.knownPresetsRevision = (long)revision;
-                this.Owner.aem(this);
+                this.Owner.addDevices(this);
             }
             if (changed) this.NotifyChanged(this.Light);
             // True only when the message held state, not just identity.
@@ -376,7 +416,7 @@ namespace SOLNOTEC.Devices
             bool mapped;
             // Devices not yet handed out through GetNewDevices are not reported.
             lock (this.deviceLock) mapped = this.mappedDevices.Contains(device);
-            if (mapped) this.Owner.aen(device);
+            if (mapped) this.Owner.updateDevice(device);
         }
         private void UpdateOnline(bool state)
         {
@@ -564,6 +604,38 @@ namespace SOLNOTEC.Devices
         {
             this.onConsole?.Invoke(ap.la(-1209910192) + this.ID);
             this.lastState = string.Empty;
+        }
+        /// <summary>
+        /// Applies a state object: on/off, level, preset, and the first segment's id, effect,
+        /// temperature and colour. A state equal to the last one applied is skipped; ResetState
+        /// clears it, so the next state is applied in full.
+        /// </summary>
+        internal void agp(JObject state)
+        {
+            if (state is null) return;
+            var text = state.ToString(Formatting.None);
+            if (text == this.lastState) return;
+            this.lastState = text;
+            if ((bool?)state[ap.la(-1209913342)] is bool on) this.isOn = on;
+            if ((long?)state[ap.la(-1209910327)] is long bri) this.level = (Math.Max(0L, Math.Min(255L, bri)) - this.IScale.deviceMin) / (this.IScale.deviceMax - this.IScale.deviceMin);
+            if ((int?)state[ap.la(-1209909831)] is int preset) this.SetPreset(preset);
+            if ((state[ap.la(-1209910125)] as JArray)?.FirstOrDefault() is JObject segment)
+            {
+                this.SetSegment((int?)segment[ap.la(-1209909842)] ?? this.Segment);
+                this.SetEffect((int?)segment[ap.la(-1209910097)] ?? this.Effect);
+                if ((long?)segment[ap.la(-1209910182)] is long kelvin) this.T = WLEDLight.ToKelvin(kelvin);
+                if (this.hasRGB && (segment[ap.la(-1209910108)] as JArray)?.FirstOrDefault() is JArray colour)
+                {
+                    this.R = WLEDLight.ReadComponent(colour, 0);
+                    this.G = WLEDLight.ReadComponent(colour, 1);
+                    this.B = WLEDLight.ReadComponent(colour, 2);
+                    this.W = WLEDLight.ReadComponent(colour, 3);
+                    RGBtoHSV(this);
+                    // Plain white on a light with CCT is temperature mode, as SendTemperature sends it.
+                    this.Mode = this.hasCCT && this.R == this.G && this.G == this.B ? SOLNOTECLightMode.cct : SOLNOTECLightMode.hsv;
+                }
+            }
+            this.I = this.isOn ? this.level : 0.0;
         }
         #endregion
 
