@@ -29,6 +29,8 @@ namespace SOLNOTEC.BaseClass
 
 		public Action<string> onConsole;
 		public Action<string, Exception> onException;
+		//! The device reports that its state changed
+		public Action onChanged;
 
 
 		#endregion Delegates

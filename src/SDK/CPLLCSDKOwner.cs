@@ -59,6 +59,10 @@ namespace SOLNOTEC.SDK
 			priDevice = device;
 			// The licence check stays in force: its state comes from the licence server alone.
 			priIsLicensed = LicenseServer.isLicensed( product );
+			// The page and feedback belong to the entity, so they exist before an adapter retrieves its
+			// attributes; the adapter's own establish calls then keep them.
+			establishPropertiesUI();
+			establishPropertiesMain();
 		}
 
 
@@ -77,6 +81,8 @@ namespace SOLNOTEC.SDK
 			try
 			{
 				priInitializing = true;
+				if( priAdapter == null && ( priAdapter = newAdapter() ) != null )
+					priDevice.onChanged += update;
 				var extension = priAdapter as ICPLLCDeviceExtension;
 				extension?.establishAttributes( applyConfiguration );
 				extension?.RetrieveAttributes();
@@ -88,6 +94,16 @@ namespace SOLNOTEC.SDK
 				priAdapter?.handleInitialization();
 				priAdapter?.licenseStateChanged( priIsLicensed );
 			} catch( Exception e ) { priHasError = true; onException?.Invoke( "CPLLCSDKOwner.Start", e ); } finally { priInitializing = false; }
+		}
+
+		//
+		//  The adapter that fits the device; none for a device without a page
+		//
+		ICPLLCDevice newAdapter()
+		{
+			if( priDevice is SOLNOTECIntercomDevice intercom )
+				return new CPLLCSDKDeviceIntercom( this, intercom ) { onConsole = onConsole, onException = onException };
+			return null;
 		}
 
 		//
