@@ -103,6 +103,8 @@ namespace SOLNOTEC.SDK
 		{
 			if( priDevice is SOLNOTECIntercomDevice intercom )
 				return new CPLLCSDKDeviceIntercom( this, intercom ) { onConsole = onConsole, onException = onException };
+			if( priDevice is SOLNOTECListButtonsDevice list )
+				return new CPLLCSDKDeviceListInterlock( this, list, "Mode" ) { onConsole = onConsole, onException = onException };
 			return null;
 		}
 
@@ -122,7 +124,13 @@ namespace SOLNOTEC.SDK
 		//
 		//  The device changed
 		//
-		public void update() { priAdapter?.update(); }
+		public void update()
+		{
+			priAdapter?.update();
+			// The current mode is handed on behind the same licence check as the other updates.
+			if( priIsLicensed && priAdapter is CPLLCSDKDeviceListInterlock interlock )
+				interlock.setMode( ( (SOLNOTECListButtonsDevice)priDevice ).mode );
+		}
 
 		public void beginExtension( bool clear, bool hidden )
 		{

@@ -2,7 +2,7 @@
 //  HOST STAND-IN: does the host's part for one device and no more. It builds the settings, creates a
 //  device stand-in and the start class, then prints the page and the feedback, and reads commands
 //  from standard input (type help).
-//  Usage: Host [intercom]
+//  Usage: Host [list]   (an intercom, or with list a list-buttons device)
 //
 using System;
 using System.Collections.Generic;
@@ -13,7 +13,9 @@ using SOLNOTEC.SDK;
 using SOLNOTEC.SDK.Device;
 
 var settings = new CPLLCSDKDeviceSettings { isDevice = true, hasEvents = true, hasEnableDisable = true };
-var device = new IntercomDevice();
+var intercom = args.Contains( "list" ) ? null : new IntercomDevice();
+var modes = intercom == null ? new ModesDevice() : null;
+var device = (SOLNOTECBaseDevice)intercom ?? modes;
 var owner = new CPLLCSDKOwner( settings, device ) { onException = ( where, e ) => Console.WriteLine( $"exception in {where}: {e.Message}" ) };
 owner.onDefinitionChanged = () => Console.WriteLine( "definition changed" );
 owner.onEventRaised = name => Console.WriteLine( "event: " + name );
@@ -66,14 +68,15 @@ while( ( line = Console.ReadLine() ) != null )
 		case "set":
 			if( words.Length > 1 ) owner.apply( new Dictionary<string, string> { { words[1], words.Length > 2 ? words[2] : string.Empty } } );
 			break;
-		case "ring": device.change( () => device.call = SOLNOTECIntercomCall.ringing ); break;
-		case "answer": device.change( () => device.call = SOLNOTECIntercomCall.connected ); break;
-		case "end": device.change( () => device.call = SOLNOTECIntercomCall.idle ); break;
-		case "offline": device.change( () => device.isAvailable = false ); break;
-		case "online": device.change( () => device.isAvailable = true ); break;
+		case "ring": intercom?.change( () => intercom.call = SOLNOTECIntercomCall.ringing ); break;
+		case "answer": intercom?.change( () => intercom.call = SOLNOTECIntercomCall.connected ); break;
+		case "end": intercom?.change( () => intercom.call = SOLNOTECIntercomCall.idle ); break;
+		case "offline": intercom?.change( () => intercom.isAvailable = false ); break;
+		case "online": intercom?.change( () => intercom.isAvailable = true ); break;
+		case "mode": modes?.change( rest ); break;
 		case "quit": owner.Dispose(); return;
 		default:
-			Console.WriteLine( "commands: page, feedback, props, actions, events, config, do ACTION [VALUE], set KEY [VALUE], ring, answer, end, offline, online, quit" );
+			Console.WriteLine( "commands: page, feedback, props, actions, events, config, do ACTION [VALUE], set KEY [VALUE], ring, answer, end, offline, online (intercom), mode NAME (list), quit" );
 			break;
 	}
 }

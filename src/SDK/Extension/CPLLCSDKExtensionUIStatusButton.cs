@@ -92,7 +92,7 @@ namespace SOLNOTEC.SDK.Extension
         {
             onConsole?.Invoke($"{Id}<{Type}> creating UI: indent={indent}");
 
-            string text = $"{CPLLCSDKUIX.pad(indent)}<statusButton id=\"{key(string.Empty)}\" label=\"{key(prLabel)}\" status=\"{key(prStatus)}\" button=\"{key(prButton)}\"";
+            string text = $"{CPLLCSDKUIX.pad(indent)}<statusButton id=\"{Prefix}{Id}\" label=\"{key(prLabel)}\" status=\"{key(prStatus)}\" button=\"{key(prButton)}\"";
 
             if (Value.hasStatusIcon)
                 text += $" icon=\"{key(prIcon)}\"";
