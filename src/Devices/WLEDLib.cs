@@ -151,7 +151,7 @@ namespace SOLNOTEC.Devices
             // A known MAC is never overwritten here; one is only filled in when none is known yet.
             if (this.MAC == string.Empty && !string.IsNullOrEmpty(macAddress)) this.SetMAC(WLEDController.NormalizeMAC(macAddress));
             // The same address and port keep the existing connections.
-            if (ipAddress == this.Address && jsonPort == this.Port) return;
+            if (this.MatchesHostPort(ipAddress, jsonPort)) return;
             this.SetAddress(ipAddress);
             this.SetPort(jsonPort);
             this.Connect();

@@ -24,7 +24,7 @@ namespace SOLNOTEC.SDK
 
 		public void clear() { lock( priItems ) priItems.Clear(); }
 
-		public void addBoolean( string key, string label, string description, bool defaultValue, bool isRequired, bool isReadOnly ) { add( key, label, description, defaultValue ? "true" : "false" ); }
+		public void addBoolean( string key, string label, string description, bool defaultValue, bool isRequired, bool isReadOnly ) { add( key, label, description, text( defaultValue ) ); }
 
 		public void addString( string key, string label, string description, string defaultValue ) { add( key, label, description, defaultValue ?? string.Empty ); }
 
@@ -46,6 +46,13 @@ namespace SOLNOTEC.SDK
 				foreach( var value in values ?? new Dictionary<string, string>() )
 					priValues[value.Key] = value.Value ?? string.Empty;
 		}
+
+		//
+		//  Keep a value as if the host had applied it, so a later retrieve reads it back
+		//
+		public void setBool( string key, bool value ) { apply( new Dictionary<string, string> { { key, text( value ) } } ); }
+
+		static string text( bool value ) { return value ? "true" : "false"; }
 
 		//
 		//  The applied value, else the item's default, else empty

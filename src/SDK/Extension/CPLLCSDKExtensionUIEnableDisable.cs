@@ -72,8 +72,7 @@ namespace SOLNOTEC.SDK.Extension
             if (state == _state)
                 return;
 
-            // The new state is kept as the attribute's value, so a later retrieve reads it back.
-            Owner.nd.apply(new System.Collections.Generic.Dictionary<string, string> { { key(atEnabled), state ? "true" : "false" } });
+            Owner.nd.setBool(key(atEnabled), state);
 
             _state = state;
             _property.Value = state;

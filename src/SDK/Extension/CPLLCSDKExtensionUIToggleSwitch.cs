@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace SOLNOTEC.SDK.Extension
 {
@@ -88,9 +87,8 @@ namespace SOLNOTEC.SDK.Extension
             if (_value != null)
                 _value.Value = value;
 
-            // The value is kept as the attribute's value, so a later retrieve reads it back.
             if (hasSave)
-                Owner.nd.apply(new Dictionary<string, string> { { key(atValue), value ? "true" : "false" } });
+                Owner.nd.setBool(key(atValue), value);
         }
 
         #endregion
