@@ -53,7 +53,6 @@ namespace SOLNOTEC.SDK
 
 
 		public string Name { get { return priName; } }
-		public string Label { get { return priLabel; } }
 
 
 		#endregion Properties

@@ -15,7 +15,6 @@ namespace SOLNOTEC.SDK
 
 		private readonly ICPLLCOwner priOwner;
 		private readonly string priName;
-		private readonly string priDescription;
 		private T priValue;
 
 
@@ -28,7 +27,6 @@ namespace SOLNOTEC.SDK
 		{
 			priOwner = owner;
 			priName = name;
-			priDescription = description ?? string.Empty;
 		}
 
 
@@ -50,8 +48,6 @@ namespace SOLNOTEC.SDK
 		#region Properties
 
 
-		public string Name { get { return priName; } }
-		public string Description { get { return priDescription; } }
 		public T Value
 		{
 			get { return priValue; }
