@@ -71,10 +71,13 @@ namespace SOLNOTEC.Tests
             Act("SOLNOTEC_WLED_StatusButton101.press", "");
             Act("SOLNOTEC_WLED_ActionSelector153.choose", "Monitor");
             Act("SOLNOTEC_WLED_Station100.pageStation", "pool");
-            Assert.Equal(new[] { "call 2 monitor", "call 2 page" }, device.Told);
+            Act("SOLNOTEC_WLED_Station100.monitorStation", "Pool");
+            Assert.Equal(new[] { "call 2 monitor", "call 2 page", "call 2 monitor" }, device.Told);
+            owner.apply(new Dictionary<string, string> { { CPLLCSDKDeviceIntercom.ioCanMonitor, "false" } });
+            Assert.DoesNotContain("SOLNOTEC_WLED_Station100.monitorStation", owner.Actions.Keys);
             settings.isDevice = false;
             Act("SOLNOTEC_WLED_Station100.callStation", "Door");
-            Assert.Equal(2, device.Told.Count);
+            Assert.Equal(3, device.Told.Count);
         }
 
         [Fact]
@@ -85,7 +88,8 @@ namespace SOLNOTEC.Tests
             Act("SOLNOTEC_WLED_Keypad50.intercomDial", "3x");
             Assert.Equal("123", Prop("SOLNOTEC_WLED_TextDisplay51.text"));
             Act("SOLNOTEC_WLED_Button52.press", "");
-            Assert.Equal(new[] { "dial 123" }, device.Told);
+            Act("SOLNOTEC_WLED_Station100.dial", "555");
+            Assert.Equal(new[] { "dial 123", "dial 555" }, device.Told);
             Assert.Equal(("", ""), (Prop("SOLNOTEC_WLED_TextDisplay51.text"), Prop("SOLNOTEC_WLED_Keypad50.value")));
         }
 

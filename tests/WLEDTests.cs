@@ -80,6 +80,7 @@ namespace SOLNOTEC.Tests
         public void DiscoveryFindsMovesAndMergesAnnouncedController()
         {
             var wled = NewManager();
+            wled.discoverySeconds = 3; // the answer may come late while other tests run
             using (Announce("127.0.0.2", 8080, "AA:BB:CC:DD:EE:FF"))
                 wled.Link();
             var found = Assert.Single(wled.Controllers);

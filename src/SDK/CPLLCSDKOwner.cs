@@ -73,7 +73,7 @@ namespace SOLNOTEC.SDK
 
 		//
 		//  Run the adapter's lifecycle: attributes with the apply function, retrieve, properties,
-		//  actions, events, link, initialization, then the licence state
+		//  link, actions, events, initialization, then the licence state
 		//
 		public void Start()
 		{
@@ -87,9 +87,9 @@ namespace SOLNOTEC.SDK
 				extension?.establishAttributes( applyConfiguration );
 				extension?.RetrieveAttributes();
 				extension?.establishProperties();
+				priAdapter?.Link();
 				extension?.establishActions();
 				extension?.establishEvents();
-				priAdapter?.Link();
 				priInitializing = false;
 				priAdapter?.handleInitialization();
 				priAdapter?.licenseStateChanged( priIsLicensed );
@@ -117,7 +117,12 @@ namespace SOLNOTEC.SDK
 		{
 			onConsole?.Invoke( "CPLLCSDKOwner.applyConfiguration" );
 			priNd.apply( values );
-			( priAdapter as ICPLLCDeviceExtension )?.RetrieveAttributes();
+			var extension = priAdapter as ICPLLCDeviceExtension;
+			extension?.RetrieveAttributes();
+			// Actions and events follow the new settings; running them again leaves nothing stale.
+			extension?.establishActions();
+			extension?.establishEvents();
+			RaiseDefinitionChangedEvent();
 			priAdapter?.update();
 		}
 

@@ -24,8 +24,8 @@ public class IntercomDevice : SOLNOTECIntercomDevice
 		};
 	}
 
-	public override void setCall( string name, SOLNOTECIntercomAction action ) { change( () => call = SOLNOTECIntercomCall.connected ); }
-	public override void setDial( string number ) { change( () => call = SOLNOTECIntercomCall.ringing ); }
+	public override void setCall( string name, SOLNOTECIntercomAction action ) { onConsole?.Invoke( $"device: call {name} {action}" ); change( () => call = SOLNOTECIntercomCall.connected ); }
+	public override void setDial( string number ) { onConsole?.Invoke( "device: dial " + number ); change( () => call = SOLNOTECIntercomCall.ringing ); }
 	public override void setStatus( SOLNOTECIntercomStatus value ) { change( () => status = value ); }
 	public override void setAllowPaging( bool value ) { change( () => allowPaging = value ); }
 	public override void setAllowMonitoring( bool value ) { change( () => allowMonitoring = value ); }

@@ -13,8 +13,8 @@ using SOLNOTEC.SDK;
 using SOLNOTEC.SDK.Device;
 
 var settings = new CPLLCSDKDeviceSettings { isDevice = true, hasEvents = true, hasEnableDisable = true };
-var intercom = args.Contains( "list" ) ? null : new IntercomDevice();
-var modes = intercom == null ? new ModesDevice() : null;
+var intercom = args.Contains( "list" ) ? null : new IntercomDevice { onConsole = Console.WriteLine };
+var modes = intercom == null ? new ModesDevice { onConsole = Console.WriteLine } : null;
 var device = (SOLNOTECBaseDevice)intercom ?? modes;
 var owner = new CPLLCSDKOwner( settings, device ) { onException = ( where, e ) => Console.WriteLine( $"exception in {where}: {e.Message}" ) };
 owner.onDefinitionChanged = () => Console.WriteLine( "definition changed" );
