@@ -121,7 +121,7 @@ namespace SOLNOTEC.SDK.Device
 					{ _dialKeypad = new CPLLCSDKExtensionUIKeypad(_owner, CPLLCSDKDevicesCommon.keypad, 50, CPLLCSDKDevicesCommon.dialSymbols, CPLLCSDKDevicesCommon.intercomDial); _dialResult = new CPLLCSDKExtensionUITextDisplay(_owner, CPLLCSDKDevicesCommon.dialDisplay, 51, 1); _button = new CPLLCSDKExtensionUIButton(_owner, null, 52, new CPLLCSDKUIXButton { text = CPLLCSDKDevicesCommon.dialButton, uiText = CPLLCSDKDevicesCommon.dialButton, icon = CPLLCSDKDevicesCommon.dialButtonIcon, active = true, hasAction = true, noAttributes = true }) { hasSequence = false, hasEvent = false }; }
 				}
 			catch (Exception e)
-				{ onException?.Invoke("CPLLCSDKDeviceIntercom." + _device?.Name + ".Constructor", e); }
+				{ onException?.Invoke("CPLLCSDKDeviceIntercom." + _device?.Name + ".Constructor", e); throw; }
 			}
 		//! Enumerates the existing toggle switches
 		/*!
